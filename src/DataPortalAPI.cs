@@ -54,7 +54,7 @@ namespace EplanDataPortalAPI
                     client.Headers[HttpRequestHeader.Authorization] = "Bearer " + token;
                     string address = Environment.GetEnvironmentVariable("DATAPORTAL_URL") + string.Format(path, Uri.EscapeDataString(part));
                     if (method == "GET")
-                        client.DownloadFile(address, file);
+                        File.WriteAllBytes(file, client.DownloadData(address));
                     else
                         client.UploadString(address, method, string.Empty);
                 }
