@@ -4,25 +4,18 @@ namespace EplanDataPortalAPI
     using System.IO;
     using System.Net;
 
-    // Client of the data portal web service, whose address is the setting DATAPORTAL_URL.
+    // Client of the data portal web service at DATAPORTAL_URL.
     public class DataPortalAPI
     {
         private readonly string token;
 
-        public DataPortalAPI()
-        {
-        }
-
-        public DataPortalAPI(string token)
+        public DataPortalAPI(string token = null)
         {
             this.token = token;
         }
 
         // TLS 1.2 and newer for the portal's requests.
-        public SecurityProtocolType SecurityProtocol
-        {
-            get { return SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13; }
-        }
+        public SecurityProtocolType SecurityProtocol => SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13;
 
         public bool GetPartAsCSV(string part, string savePath)
         {
@@ -44,7 +37,7 @@ namespace EplanDataPortalAPI
             return Request("DELETE", "basket/{0}", part, null);
         }
 
-        // One request with the token, the part escaped in path; a GET saves the answer to file. False on any failure.
+        // One request with the token; a GET saves the answer. False on any failure.
         private bool Request(string method, string path, string part, string file)
         {
             try

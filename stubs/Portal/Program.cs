@@ -1,4 +1,4 @@
-// Stand-in for the data portal web service: one token (--token), a parts catalogue (--parts), a basket in memory.
+// Stand-in for the data portal web service: one token, a parts catalogue, a basket in memory.
 namespace Portal
 {
     using Microsoft.AspNetCore.Builder;
@@ -8,7 +8,6 @@ namespace Portal
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Text;
 
     internal class Program
     {
@@ -45,10 +44,10 @@ namespace Portal
         {
             string[] cells = row.Split(';');
             string[] x = { "0", cells[3], cells[3], "0" }, y = { "0", "0", cells[4], cells[4] };
-            StringBuilder dxf = new StringBuilder("0\nSECTION\n2\nENTITIES\n");
+            string dxf = "0\nSECTION\n2\nENTITIES\n";
             for (int i = 0; i < 4; ++i)
-                dxf.Append("0\nLINE\n8\n0\n10\n" + x[i] + "\n20\n" + y[i] + "\n11\n" + x[(i + 1) % 4] + "\n21\n" + y[(i + 1) % 4] + "\n");
-            return dxf.Append("0\nENDSEC\n0\nEOF\n").ToString();
+                dxf += "0\nLINE\n8\n0\n10\n" + x[i] + "\n20\n" + y[i] + "\n11\n" + x[(i + 1) % 4] + "\n21\n" + y[(i + 1) % 4] + "\n";
+            return dxf + "0\nENDSEC\n0\nEOF\n";
         }
     }
 }
