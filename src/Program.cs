@@ -20,7 +20,7 @@ namespace EplanDataPortalExtern
             List<string> Parts = new List<string>();
 
             //Erkennen der einzelnen Parameter
-            for (int i = 0; i < args.Length; ++i, ++i)
+            for (int i = 0; i < args.Length; i += 2)
             {
                 //Token
                 if (args[i].IndexOf("/Token") > -1 && args.Length > i + 1 && args[i + 1].Length > 1 && args[i + 1][0] == '-')
